@@ -19,6 +19,7 @@ public class TCM_InventoryStockMarket : MonoBehaviour {
     }
 
     IEnumerator Update_User_Inventory() {
+        User_Inventory lastInventory = _TORN.USER_INVENTORY;
         yield return StartCoroutine(_TORN.LoadUser(_TCM.API_KEY, UserSelectionTypes.Inventory));
 
         print("Tracked Users Inventory");
@@ -66,7 +67,7 @@ public class TCM_InventoryStockMarket : MonoBehaviour {
         List<int> indecies = new List<int>();
 
         foreach (User_Inventory_Item item in _TCM.INVENTORY.items) {
-            if (!_TORN.USER_INVENTORY.Contains(item.id)) {
+            if (_TORN.USER_INVENTORY != lastInventory && !_TORN.USER_INVENTORY.Contains(item.id)) {
                 indecies.Add(item.id);
             }
         }
@@ -79,7 +80,7 @@ public class TCM_InventoryStockMarket : MonoBehaviour {
     IEnumerator Update_User_Inventory_Item_Bazzar() {
         foreach (User_Inventory_Item item in _TCM.INVENTORY.items) {
 
-            if (!item.sync)
+            if (!item.sync || !_TORN.USER_INVENTORY.Contains(item.id))
                 continue;
 
             yield return StartCoroutine(

@@ -100,8 +100,9 @@ public class TCMTests {
         Assert.False(inventory.FindItem(30).sync);
         Assert.Equal(0, inventory.FindItem(30).bazaar_price);
 
-        // a raised market price, a cheaper listing and an item gone
+        // a raised market price, a field that is null, a cheaper listing and an item gone
         data["inventory"][0]["market_price"] = 130;
+        data["inventory"][1]["type"] = null;
         data["bazaars"]["10"][1]["cost"] = 80;
         data["inventory"].AsArray().RemoveAt(3);
         Write();
@@ -120,6 +121,11 @@ public class TCMTests {
         User_Inventory saved = Scene("KEY").GetComponent<TCM>().INVENTORY;
         Assert.Equal(-100, saved.FindItem(10).bazaar_profit);
         Assert.False(saved.Contains(40));
+
+        // a first inventory request that fails keeps what was saved
+        TCM_InventoryStockMarket failed = Scene("WRONG").GetComponent<TCM_InventoryStockMarket>();
+        Run(failed, failed.Execute());
+        Assert.Equal(-100, failed.GetComponent<TCM>().INVENTORY.FindItem(10).bazaar_profit);
     }
 
     [Fact]

@@ -221,7 +221,8 @@ namespace TornCity {
         }
 
         JSONNode ConvertWWWRepsonseToJSON(string response) {
-            if (response.Contains("null") || response.Contains("NULL")) {
+            //a reply that is null, or whose one value is null, holds no data
+            if (Regex.IsMatch(response, @"^\s*(\{\s*""\w+""\s*:\s*)?null\s*\}?\s*$", RegexOptions.IgnoreCase)) {
                 return null;
             }
 

@@ -155,7 +155,7 @@ namespace UnityEngine {
 
     public static class Application {
 
-        static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TCM");
+        static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "TCM");
 
         // settable here, so that tests can keep the app's files in a folder of their own
         public static string persistentDataPath {
