@@ -15,7 +15,7 @@ public class TCM_InventoryStockMarket : MonoBehaviour {
 
     public IEnumerator Execute() {
         yield return StartCoroutine(Update_User_Inventory());
-        yield return StartCoroutine(Update_User_Inventory_Item_Bazzar());
+        yield return StartCoroutine(Update_User_Inventory_Item_Bazaar());
     }
 
     IEnumerator Update_User_Inventory() {
@@ -77,7 +77,7 @@ public class TCM_InventoryStockMarket : MonoBehaviour {
         }        
     }
 
-    IEnumerator Update_User_Inventory_Item_Bazzar() {
+    IEnumerator Update_User_Inventory_Item_Bazaar() {
         foreach (User_Inventory_Item item in _TCM.INVENTORY.items) {
 
             if (!item.sync || !_TORN.USER_INVENTORY.Contains(item.id))

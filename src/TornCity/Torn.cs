@@ -41,7 +41,7 @@ namespace TornCity {
             WWW www = new WWW(query);
             yield return www;
 
-            JSONNode json = ConvertWWWRepsonseToJSON(www.text);
+            JSONNode json = ConvertWWWResponseToJSON(www.text);
 
             if (!CheckForError(json, www.text)) {
                 switch (selection) {
@@ -79,7 +79,7 @@ namespace TornCity {
             WWW www = new WWW(query);
             yield return www;
 
-            JSONNode json = ConvertWWWRepsonseToJSON(www.text);
+            JSONNode json = ConvertWWWResponseToJSON(www.text);
             int item = int.Parse(itemId);
 
             if (www.text.Contains("null")) {
@@ -121,7 +121,7 @@ namespace TornCity {
             WWW www = new WWW(query);
             yield return www;
 
-            JSONNode json = ConvertWWWRepsonseToJSON(www.text);
+            JSONNode json = ConvertWWWResponseToJSON(www.text);
 
             if (!CheckForError(json, www.text)) {
                 switch (selection) {
@@ -220,7 +220,7 @@ namespace TornCity {
             return list;
         }
 
-        JSONNode ConvertWWWRepsonseToJSON(string response) {
+        JSONNode ConvertWWWResponseToJSON(string response) {
             //a reply that is null, or whose one value is null, holds no data
             if (Regex.IsMatch(response, @"^\s*(\{\s*""\w+""\s*:\s*)?null\s*\}?\s*$", RegexOptions.IgnoreCase)) {
                 return null;
