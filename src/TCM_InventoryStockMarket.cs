@@ -64,16 +64,16 @@ public class TCM_InventoryStockMarket : MonoBehaviour {
             }
         }
 
-        List<int> indecies = new List<int>();
+        List<int> removedIds = new List<int>();
 
         foreach (User_Inventory_Item item in _TCM.INVENTORY.items) {
             if (_TORN.USER_INVENTORY != lastInventory && !_TORN.USER_INVENTORY.Contains(item.id)) {
-                indecies.Add(item.id);
+                removedIds.Add(item.id);
             }
         }
 
-        foreach (int index in indecies) {
-            _TCM.INVENTORY.Remove(index);
+        foreach (int id in removedIds) {
+            _TCM.INVENTORY.Remove(id);
         }        
     }
 
